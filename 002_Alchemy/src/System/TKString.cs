@@ -1,0 +1,34 @@
+using System;
+
+namespace System
+{
+	/// <summary>
+	/// Summary description for String.
+	/// </summary>
+	public class TKstring
+	{
+		public static int CompareNoCase(string str1, string str2)
+		{
+			try
+			{
+				return str1.ToLower().CompareTo(str2.ToLower());
+			}
+			catch
+			{
+				return -1; 
+			}
+		}
+
+		public static int CompareCountNoCase(string str1, string str2, int nLen)
+		{
+			try
+			{
+				return str1.ToLower().IndexOf(str2.ToLower(), 0, nLen);
+			}
+			catch
+			{
+				return -1;
+			}
+		}
+	}
+}
