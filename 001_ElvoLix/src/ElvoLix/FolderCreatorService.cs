@@ -19,7 +19,7 @@ namespace ElvoLix
 		/// <summary>
 		/// Same path rule as the settings form, so the dialog and the service read one file.
 		/// </summary>
-		private string	m_sFilename	= System.Windows.Forms.Application.ExecutablePath.ToLower().Replace(".exe", ".xml");
+		private string	m_sFilename	= System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml");
         private System.ComponentModel.IContainer components; // required declaration
 
 		[DllImport("ADVAPI32.DLL", EntryPoint="SetServiceStatus")]

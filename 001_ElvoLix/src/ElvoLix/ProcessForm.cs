@@ -488,10 +488,9 @@ namespace ElvoLix
                 try
                     {
                         Cursor = Cursors.WaitCursor;
-                        // The path is lowercased only to find the folder. The designer executable
-                        // is expected beside this program. The layout file path is quoted so that
+                        // The designer executable is expected beside this program. The layout file path is quoted so that
                         // paths with spaces arrive as one argument. An empty box passes "".
-                        string sPath = Application.ExecutablePath.ToLower();
+                        string sPath = Application.ExecutablePath;
                         FileInfo fi = new FileInfo(sPath);
                         sPath = fi.DirectoryName;
                         Process.Start(sPath + "\\AlreRia.exe", "\"" + txtFolderFile.Text + "\"");

@@ -25,9 +25,9 @@ namespace ElvoLix
 		private	CreatorSettings	Settings	= new CreatorSettings(true);
 		/// <summary>
 		/// The settings file sits next to the executable, e.g. "C:\App\Svc.EXE" gives
-		/// "c:\app\svc.xml".
+		/// "C:\App\Svc.xml"; the folder keeps its case, which matters where file names have case.
 		/// </summary>
-		private string			m_sFilename	= System.Windows.Forms.Application.ExecutablePath.ToLower().Replace(".exe", ".xml");
+		private string			m_sFilename	= System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml");
 
 		public ServiceTimerThread()
 		{

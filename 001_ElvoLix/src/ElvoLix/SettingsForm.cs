@@ -29,9 +29,9 @@ namespace ElvoLix
 		private CreatorSettings Settings = new CreatorSettings(false);
 		/// <summary>
 		/// Settings live next to the executable with the same base name, e.g. "c:\svc\folder.exe"
-		/// gives "c:\svc\folder.xml"; the whole path is lowercased first so ".EXE" is matched too.
+		/// gives "c:\svc\folder.xml"; any extension is replaced, ".EXE" too, and the folder keeps its case.
 		/// </summary>
-		private string	m_sFilename	= System.Windows.Forms.Application.ExecutablePath.ToLower().Replace(".exe", ".xml");
+		private string	m_sFilename	= System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml");
 		
 		#region Initialize Form
 		protected override void Dispose( bool disposing )
