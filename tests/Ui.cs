@@ -19,6 +19,8 @@ namespace Tests
 
 		public Ui()
 		{
+			// Mono's file dialogs open on the desktop folder, and refuse a file name while it is missing.
+			System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
 			m_Timer.Interval = 50;
 			m_Timer.Tick += Tick;
 			m_Timer.Start();
@@ -56,7 +58,7 @@ namespace Tests
 						c.Text = sPath;
 				foreach (Control c in f.Controls)
 					if (c is Button && (c.Text == "Save" || c.Text == "Open"))
-						((Button)c).PerformClick();
+						typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
 			}));
 			return this;
 		}
