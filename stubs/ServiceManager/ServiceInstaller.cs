@@ -23,8 +23,21 @@ namespace System.ServiceProcess
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(ServicesKey + ServiceName);
 			key.SetValue("DisplayName", DisplayName);
 			key.SetValue("Start", (int)StartType);
-			key.SetValue("ImagePath", Context.Parameters["assemblypath"]);
+			key.SetValue("ImagePath", AssemblyPath());
 			key.Close();
+		}
+
+		/// <summary>
+		/// Mono's InstallContext keeps the "/" of "/assemblypath=..." in the name and lowercases the
+		/// value: where that names no file, the program's own path of the same letters is meant.
+		/// </summary>
+		private string AssemblyPath()
+		{
+			string sPath = Context.Parameters["assemblypath"] ?? Context.Parameters["/assemblypath"];
+			string sEntry = System.Reflection.Assembly.GetEntryAssembly().Location;
+			if (!System.IO.File.Exists(sPath) && sPath == sEntry.ToLower())
+				return sEntry;
+			return sPath;
 		}
 
 		public override void Uninstall(IDictionary savedState)
