@@ -488,12 +488,13 @@ namespace ElvoLix
                 try
                     {
                         Cursor = Cursors.WaitCursor;
-                        // The designer executable is expected beside this program. The layout file path is quoted so that
-                        // paths with spaces arrive as one argument. An empty box passes "".
+                        // The designer executable is expected beside this program. The layout file
+                        // path is quoted so that paths with spaces arrive as one argument. An empty
+                        // box passes "".
                         string sPath = Application.ExecutablePath;
                         FileInfo fi = new FileInfo(sPath);
                         sPath = fi.DirectoryName;
-                        Process.Start(sPath + "\\AlreRia.exe", "\"" + txtFolderFile.Text + "\"");
+                        Process.Start(Path.Combine(sPath, "AlreRia.exe"), "\"" + txtFolderFile.Text + "\"");
                         Cursor = Cursors.Default;
                     }
                 catch (Exception exc)
