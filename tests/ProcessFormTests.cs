@@ -71,6 +71,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BrowsingToANewChangeListOffersToCreateIt()
+		{
+			using (Fixture fx = new Fixture())
+			using (Ui ui = new Ui())
+			using (ProcessForm pf = new ProcessForm())
+			{
+				pf.Show();
+				ui.ChooseFile(fx.Path("list.xml")).Answer(DialogResult.Yes);
+				Ui.Click(pf, "btnChangeList");
+
+				Assert.Equal(new[] { "File does not exist, create it?" }, ui.Messages);
+				Assert.Equal(fx.Path("list.xml"), Ui.Get<TextBox>(pf, "txtChangeList").Text);
+				ChangeList list = new ChangeList();
+				Assert.True(list.LoadFile(fx.Path("list.xml")));
+				Assert.Equal(0, list.GetValueCount("C100"));
+			}
+		}
+
+		[Fact]
 		public void ResetErrorClearsTheStoredErrorOnSave()
 		{
 			using (Fixture fx = new Fixture())

@@ -29,7 +29,8 @@ namespace ElvoLix
 		private CreatorSettings Settings = new CreatorSettings(false);
 		/// <summary>
 		/// Settings live next to the executable with the same base name, e.g. "c:\svc\folder.exe"
-		/// gives "c:\svc\folder.xml"; any extension is replaced, ".EXE" too, and the folder keeps its case.
+		/// gives "c:\svc\folder.xml"; any extension is replaced, ".EXE" too, and the folder keeps
+		/// its case.
 		/// </summary>
 		private string	m_sFilename	= System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml");
 		
