@@ -7,11 +7,11 @@ namespace AdvAlchemy
 {
 	public class Application
 	{
-		public int License;
-
+		/// <summary>
+		/// The licence kind (Alchemy.auLicense) is accepted as it is.
+		/// </summary>
 		public Application(int nLicense)
 		{
-			License = nLicense;
 		}
 
 		/// <summary>

@@ -16,11 +16,6 @@ namespace AdvAlchemy
 			m_Element = element;
 		}
 
-		public int ID
-		{
-			get { return m_Element.HasAttribute("id") ? int.Parse(m_Element.GetAttribute("id")) : 0; }
-		}
-
 		public string Title
 		{
 			get { return m_Element.GetAttribute("name"); }
@@ -45,17 +40,6 @@ namespace AdvAlchemy
 			m_Element.AppendChild(folder);
 			m_Database.Save();
 			return new Item(m_Database, folder);
-		}
-
-		public string[] SecurityGroups
-		{
-			get
-			{
-				List<string> aGroups = new List<string>();
-				foreach (XmlElement group in m_Element.SelectNodes("Group"))
-					aGroups.Add(group.GetAttribute("name"));
-				return aGroups.ToArray();
-			}
 		}
 
 		/// <summary>
