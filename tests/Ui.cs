@@ -26,11 +26,6 @@ namespace Tests
 			m_Timer.Start();
 		}
 
-		public int Pending
-		{
-			get { return m_Steps.Count; }
-		}
-
 		public Ui On<T>(Action<T> act) where T : Form
 		{
 			m_Steps.Enqueue(new KeyValuePair<Predicate<Form>, Action<Form>>(f => f is T, f => act((T)f)));
@@ -118,16 +113,6 @@ namespace Tests
 		public static T Get<T>(object target, string sField)
 		{
 			return (T)target.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
-		}
-
-		public static void Set(object target, string sField, object value)
-		{
-			target.GetType().GetField(sField, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
-		}
-
-		public static object Call(object target, string sMethod, params object[] args)
-		{
-			return target.GetType().GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
 		}
 
 		public static void Click(Form form, string sButton)
