@@ -53,12 +53,14 @@ namespace Tests
 					Assert.Equal(2, tree.Nodes[0].ImageIndex);
 					Assert.Equal(4, tree.ImageList.Images.Count);
 
+					tree.Nodes[1].Text = "Mäil";
 					ui.ChooseFile(fx.Path("saved.xml"));
 					Ui.Click(form, "btnSave");
 				}
 				string sSaved = File.ReadAllText(fx.Path("saved.xml"));
 				Assert.Contains("<node text=\"Orders\" security=\"Sales\">", sSaved);
 				Assert.Contains("<node text=\"Contracts\" />", sSaved);
+				Assert.Contains("<node text=\"Mäil\" />", sSaved);
 				Assert.Contains("AlchemyDatabase=\"" + fx.Path("archive.ald") + "\"", sSaved);
 				Assert.Empty(ui.Unexpected);
 			}
@@ -179,6 +181,14 @@ namespace Tests
 				Assert.Contains("<node text=\"Mail\" security=\"\" />", sSaved);
 				Assert.Empty(ui.Unexpected);
 			}
+		}
+
+		[Fact]
+		public void CompareCountNoCaseComparesTheFirstCharacters()
+		{
+			Assert.Equal(0, System.TKstring.CompareCountNoCase("Orders", "ordersX", 6));
+			Assert.Equal(-1, System.TKstring.CompareCountNoCase("Old Orders", "orders", 10));
+			Assert.Equal(0, designer::System.TKstring.CompareCountNoCase("Mail", "MAIL", 10));
 		}
 
 		[Fact]

@@ -81,6 +81,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StoppingTheTimerThreadAgainSucceeds()
+		{
+			using (Fixture fx = new Fixture())
+			{
+				FolderCreatorService service = new FolderCreatorService();
+				MethodInfo stop = typeof(FolderCreatorService).GetMethod("StopTimerThread", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.True(service.StartTimerThread());
+				System.Threading.Thread.Sleep(500);
+				Assert.True((bool)stop.Invoke(service, null));
+				Assert.True((bool)stop.Invoke(service, null));
+			}
+		}
+
+		[Fact]
 		public void StopRefusesAServiceThatIsNotRunning()
 		{
 			using (Fixture fx = new Fixture())

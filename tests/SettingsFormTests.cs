@@ -93,6 +93,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NextRunStaysOnTheStartTimesGrid()
+		{
+			System.DateTime dtNow = System.DateTime.Now;
+			System.DateTime dtStart = new System.DateTime(dtNow.Year - 3, 2, 3, 8, 0, 0);
+			foreach (int nInterval in new[] { 7 * 24 * 60, 24 * 60 + 1 })
+			{
+				System.DateTime dtNext = dtStart;
+				Assert.True(CreatorSettings.GetNextRun(dtStart, nInterval, ref dtNext));
+				Assert.Equal(0, (dtNext - dtStart).TotalMinutes % nInterval);
+				Assert.True(dtNext >= dtNow && dtNext.AddMinutes(-nInterval) < System.DateTime.Now);
+			}
+			System.DateTime dtNextJanuary = new System.DateTime(dtNow.Year + 1, 1, 5, 8, 0, 0), dtRun = dtNow;
+			CreatorSettings.GetNextRun(dtNextJanuary, 60, ref dtRun);
+			Assert.Equal(dtNextJanuary, dtRun);
+		}
+
+		[Fact]
 		public void ProcessDialogRefusesAFolderFileWithoutDatabase()
 		{
 			using (Fixture fx = new Fixture())

@@ -19,8 +19,13 @@ namespace Tests
 			Thread thread = new Thread(new ThreadStart(timer.Main));
 			thread.Start();
 			DateTime dtEnd = DateTime.Now.AddSeconds(40);
-			while (!done() && DateTime.Now < dtEnd)
+			bool bDone = false;
+			while (!bDone && DateTime.Now < dtEnd)
+			{
 				Thread.Sleep(200);
+				// The thread may be writing the settings file just then.
+				try { bDone = done(); } catch (Exception) { }
+			}
 			timer.m_bStop = true;
 			for (int i = 0; !timer.m_bStopped && i < 100; i++)
 				Thread.Sleep(100);
@@ -82,6 +87,18 @@ namespace Tests
 				Assert.Equal(false, process["Enabled"]);
 				Assert.Contains("division by zero", process["Error"].ToString());
 				Assert.Equal("01-01-2020 08:00", process["NextRun"]);
+			}
+		}
+
+		[Fact]
+		public void ASettingsFileThatCannotBeReadStopsTheThread()
+		{
+			using (Fixture fx = new Fixture())
+			{
+				System.IO.File.WriteAllText(Fixture.SettingsFile, "not a settings file");
+				ServiceTimerThread timer = new ServiceTimerThread();
+				timer.Main();
+				Assert.True(timer.m_bStopped);
 			}
 		}
 

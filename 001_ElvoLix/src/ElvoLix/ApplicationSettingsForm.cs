@@ -272,6 +272,7 @@ namespace ElvoLix
                 txtLicenseFile.Focus();
                 System.Windows.Forms.MessageBox.Show(this, "Please define license file location",
                                 "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                this.Cursor = Cursors.Default;
                 return;
             }
 
@@ -304,20 +305,22 @@ namespace ElvoLix
             try
             {
                 this.Cursor = Cursors.WaitCursor;
-                System.Windows.Forms.OpenFileDialog oOpenFile = new System.Windows.Forms.OpenFileDialog();
-                oOpenFile.FileName = txtLicenseFile.Text;
-                oOpenFile.DefaultExt = "xml";
-                oOpenFile.AddExtension = true;
-                oOpenFile.CheckFileExists = true;
-                oOpenFile.Filter = "License File (*.xml)|*.xml|All files (*.*)|*.*";
-
-                if (oOpenFile.ShowDialog(this) != System.Windows.Forms.DialogResult.OK)
+                using (System.Windows.Forms.OpenFileDialog oOpenFile = new System.Windows.Forms.OpenFileDialog())
                 {
-                    this.Cursor = Cursors.Default;
-                    return;
-                }
+                    oOpenFile.FileName = txtLicenseFile.Text;
+                    oOpenFile.DefaultExt = "xml";
+                    oOpenFile.AddExtension = true;
+                    oOpenFile.CheckFileExists = true;
+                    oOpenFile.Filter = "License File (*.xml)|*.xml|All files (*.*)|*.*";
 
-                txtLicenseFile.Text = oOpenFile.FileName;
+                    if (oOpenFile.ShowDialog(this) != System.Windows.Forms.DialogResult.OK)
+                    {
+                        this.Cursor = Cursors.Default;
+                        return;
+                    }
+
+                    txtLicenseFile.Text = oOpenFile.FileName;
+                }
                 this.Cursor = Cursors.Default;
             }
             catch (System.Exception e2)

@@ -333,9 +333,9 @@ namespace ElvoLix
 
         /// <summary>
         /// Steps the start time forward until it is no longer in the past: whole years first, then
-        /// months, then minutes, so the minute loop only has to cover the last few months. An
-        /// interval below 1 leaves the start time unchanged. Example: start 01-01-2020 08:00 with
-        /// interval 60 ends on the first full hour at or after now.
+        /// months, both cut back to whole intervals, then intervals, so the minute loop only has to
+        /// cover the last few months. An interval below 1 leaves the start time unchanged. Example:
+        /// start 01-01-2020 08:00 with interval 60 ends on the first full hour at or after now.
         /// </summary>
         public static bool GetNextRun(DateTime dtStartTime, int nInterval, ref DateTime dtNextRun)
         {
@@ -354,12 +354,15 @@ namespace ElvoLix
                         {
                             dt = dt.AddYears(1);
                         }
-                        // Compares only month numbers and ignores the year, so it only skips
-                        // months when the year is already the current one.
-                        while (dt.Month + 2 < DateTime.Now.Month)
+                        // Compares only month numbers, so it skips months only while the start
+                        // time is still in the past.
+                        while (dt < DateTime.Now && dt.Month + 2 < DateTime.Now.Month)
                         {
                             dt = dt.AddMonths(1);
                         }
+                        // The year and month jumps are cut back to whole intervals from the start
+                        // time.
+                        dt = dtStartTime.AddMinutes(Math.Floor((dt - dtStartTime).TotalMinutes / dMin) * dMin);
                         // Stepping by whole intervals keeps the run time on the start time's grid
                         // rather than on the current time.
                         while (dt < DateTime.Now)
@@ -448,20 +451,25 @@ namespace ElvoLix
                 string sFolder1 = sFolderQuery;
                 if(sFolder1.Trim().ToLower().StartsWith("select") )
                 {
-                    // The whole query is lowercased before #newvalue# is replaced, so the supplied
-                    // value keeps its case but every literal in the query does not. Single quotes
-                    // in the value are doubled.
-                    sFolder1 = sFolder1.ToLower().Trim().Replace( "#newvalue#", (sValue ?? "").Replace("'", "''") );
+                    // #newvalue# is replaced in any letter case, and the rest of the query keeps
+                    // its case. Single quotes in the value are doubled.
+                    sFolder1 = System.Text.RegularExpressions.Regex.Replace( sFolder1.Trim(), "#newvalue#", m => (sValue ?? "").Replace("'", "''"), System.Text.RegularExpressions.RegexOptions.IgnoreCase );
 
                     OleDbConnection thisConnection = new OleDbConnection( sConnectionString );
-                    thisConnection.Open();
-                    OleDbCommand thisCommand = new OleDbCommand(sFolder1, thisConnection);
-                    OleDbDataReader reader = thisCommand.ExecuteReader();
-                    // When the query returns no rows, sFolder keeps the value the caller passed
-                    // in.
-                    if(reader.Read())
-                        sFolder = reader[0].ToString();
-                    thisConnection.Close();
+                    try
+                    {
+                        thisConnection.Open();
+                        OleDbCommand thisCommand = new OleDbCommand(sFolder1, thisConnection);
+                        OleDbDataReader reader = thisCommand.ExecuteReader();
+                        // When the query returns no rows, sFolder keeps the value the caller passed
+                        // in.
+                        if(reader.Read())
+                            sFolder = reader[0].ToString();
+                    }
+                    finally
+                    {
+                        thisConnection.Close();
+                    }
                 }
                 else
                 {

@@ -145,7 +145,7 @@ namespace ElvoLix
 			{
 				if (m_TimerClass == null) return true;
 				
-				if (m_TimerThread.IsAlive)
+				if (m_TimerThread != null && m_TimerThread.IsAlive)
 				{
 					// Signal thread to stop
 					m_TimerClass.m_bStop = true;

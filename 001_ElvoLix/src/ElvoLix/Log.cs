@@ -20,10 +20,12 @@ namespace ElvoLix
 					EventLog.CreateEventSource("Zenvitra", "Zenvitra Events");
 				}
 			
-				EventLog el = new EventLog();
-				el.Source = "Zenvitra";
-				// sPreLog is prefixed to every message.
-				el.WriteEntry(sPreLog + eventMessage, LogEntryType);
+				using (EventLog el = new EventLog())
+				{
+					el.Source = "Zenvitra";
+					// sPreLog is prefixed to every message.
+					el.WriteEntry(sPreLog + eventMessage, LogEntryType);
+				}
 			}
 			catch (Exception ex)
 			{

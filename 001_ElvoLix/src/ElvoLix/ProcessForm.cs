@@ -302,8 +302,7 @@ namespace ElvoLix
             }
 
         /// <summary>
-        /// Returns false only when an exception is thrown. When CreateNewFile reports failure, its
-        /// error is shown but true is still returned, so callers may also show "File created".
+        /// Returns false after showing the error when the file could not be created.
         /// </summary>
         private bool CreateChangeList(string sFilename)
             {
@@ -313,6 +312,7 @@ namespace ElvoLix
                         if (!l.CreateNewFile(sFilename))
                             {
                                 MessageBox.Show("Error creating list file: " + l.GetError(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                return false;
                             }
                         return true;
                     }
@@ -438,23 +438,29 @@ namespace ElvoLix
                                             {
                                                 return;
                                             }
-                                        // The whole query is lowercased before the replace, so the
-                                        // placeholder matches in any letter case. The entered
-                                        // value is inserted as typed.
-                                        sQueryX = sQueryX.ToLower().Trim().Replace("#newvalue#", f.sValue);
+                                        // The placeholder matches in any letter case, and the rest
+                                        // of the query keeps its case. The entered value is
+                                        // inserted as typed.
+                                        sQueryX = System.Text.RegularExpressions.Regex.Replace(sQueryX.Trim(), "#newvalue#", m => f.sValue, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                                     }
                                 OleDbConnection db = new OleDbConnection(sConn);
-                                db.Open();
-                                OleDbCommand cmd = new OleDbCommand(sQueryX, db);
-                                OleDbDataReader dr = cmd.ExecuteReader();
                                 string s0 = "";
-                                // Only the first column of the first row is shown. An empty result
-                                // still counts as success and shows [].
-                                if (dr.Read())
+                                try
                                     {
-                                        s0 = dr[0].ToString();
+                                        db.Open();
+                                        OleDbCommand cmd = new OleDbCommand(sQueryX, db);
+                                        OleDbDataReader dr = cmd.ExecuteReader();
+                                        // Only the first column of the first row is shown. An empty
+                                        // result still counts as success and shows [].
+                                        if (dr.Read())
+                                            {
+                                                s0 = dr[0].ToString();
+                                            }
                                     }
-                                db.Close();
+                                finally
+                                    {
+                                        db.Close();
+                                    }
                                 MessageBox.Show("Test returned successfully with first value: [" + s0 + "]", "Test", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
                         else

@@ -46,6 +46,7 @@ namespace ElvoLix
 				if(!Settings.LoadSettings(m_sFilename))
 				{
 					Log.LogEvent(Settings.GetError(), System.Diagnostics.EventLogEntryType.Error);
+					m_bStopped = true;
 					return;
 				}
 

@@ -291,6 +291,8 @@ namespace ElvoLix
 						lstSettings.Items.Add(lvi);
 					}
 				}
+				else
+					return false;
 				
 				// Reselect items
 				foreach (string sTest in asSelected)
@@ -321,7 +323,7 @@ namespace ElvoLix
 			{
 				// Reload just before saving so the save applies to the current file contents
 				// rather than to what the list showed when the dialog opened.
-				LoadSettings();
+				if (!LoadSettings()) return;
 				// An ID of -1 asks SaveProcess to store the job as a new process.
 				Settings.SaveProcess(m_sFilename, -1, pf.sRemark, pf.bEnabled, pf.nInterval, pf.sStartDate, pf.sNextRun, pf.sFolderFile, pf.sConnectionString, pf.sChange_query, pf.sChange_list, pf.sFolder1_query, pf.sFolder2_query, pf.sError, pf.bBuildDB);
 				LoadSettings();
@@ -380,7 +382,7 @@ namespace ElvoLix
 				if (DialogResult.OK == pf.ShowDialog(this))
 				{
 					// Update table and save
-					LoadSettings();
+					if (!LoadSettings()) return;
 					Settings.SaveProcess(m_sFilename, pf.nID, pf.sRemark, pf.bEnabled, pf.nInterval, pf.sStartDate, pf.sNextRun, pf.sFolderFile, pf.sConnectionString, pf.sChange_query, pf.sChange_list, pf.sFolder1_query, pf.sFolder2_query, pf.sError, pf.bBuildDB);
 					LoadSettings();
 					ResizeColumns();
@@ -405,7 +407,7 @@ namespace ElvoLix
 			if (MessageBox.Show(this, "Delete selected processes?", "Delete", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
 
 			// Load settings from file
-			LoadSettings();
+			if (!LoadSettings()) return;
 
 			// Loop through selected items, delete from table, remove from listview
 			while (lstSettings.SelectedItems.Count > 0)
@@ -481,7 +483,7 @@ namespace ElvoLix
 				if (DialogResult.OK == pf.ShowDialog(this))
 				{
 					// Update table and save
-					LoadSettings();
+					if (!LoadSettings()) return;
 					Settings.SaveProcess(m_sFilename, pf.nID, pf.sRemark, pf.bEnabled, pf.nInterval, pf.sStartDate, pf.sNextRun, pf.sFolderFile, pf.sConnectionString, pf.sChange_query, pf.sChange_list, pf.sFolder1_query, pf.sFolder2_query, pf.sError, pf.bBuildDB);
 					LoadSettings();
 					ResizeColumns();
@@ -519,7 +521,7 @@ namespace ElvoLix
 			if (af.ShowDialog(this) == DialogResult.OK)
 			{
 				// Save the settings
-				LoadSettings();
+				if (!LoadSettings()) return;
 				Settings.SaveSetting(m_sFilename, "AlchemyLicense", af.sAlchemyLicense);
 				Settings.SaveSetting(m_sFilename, "TimerInterval", af.sInterval);
 				Settings.SaveSetting(m_sFilename, "TalmenexLicense", af.sLicenseFile);

@@ -35,7 +35,7 @@ namespace System
 		{
 			try
 			{
-				return str1.ToLower().IndexOf(str2.ToLower(), 0, nLen);
+				return string.Compare(str1, 0, str2, 0, nLen, true) == 0 ? 0 : -1;
 			}
 			catch
 			{

@@ -213,22 +213,23 @@ namespace AlreRia
 		private void btnAlchemyDatabase_Click(object sender, System.EventArgs e)
 		{
 			this.Cursor = Cursors.WaitCursor;
-			OpenFileDialog ODialog = new OpenFileDialog();
-
-			ODialog.FileName = txtAlchemyDatabase.Text;
-			ODialog.DefaultExt = "ald";
-			ODialog.AddExtension = true;
-			ODialog.CheckFileExists = true;
-			ODialog.Filter = "Alchemy database (*.ald)|*.ald|All files (*.*)|*.*";
-
-			if (ODialog.ShowDialog(this) != DialogResult.OK)
+			using (OpenFileDialog ODialog = new OpenFileDialog())
 			{
-				this.Cursor = Cursors.Default;
-				return;
-			}
+				ODialog.FileName = txtAlchemyDatabase.Text;
+				ODialog.DefaultExt = "ald";
+				ODialog.AddExtension = true;
+				ODialog.CheckFileExists = true;
+				ODialog.Filter = "Alchemy database (*.ald)|*.ald|All files (*.*)|*.*";
 
-			m_sDatabasePassword = txtAdministratorPassword.Text;
-			m_sDatabase = ODialog.FileName;
+				if (ODialog.ShowDialog(this) != DialogResult.OK)
+				{
+					this.Cursor = Cursors.Default;
+					return;
+				}
+
+				m_sDatabasePassword = txtAdministratorPassword.Text;
+				m_sDatabase = ODialog.FileName;
+			}
 			m_bUseIntegratedSecurity = chkUseIntegrated.Checked;
 
 			txtAlchemyDatabase.Text = m_sDatabase;

@@ -344,7 +344,8 @@ namespace AlreRia
 				// The change flag is reset before the group lookup, so a failed group lookup still
 				// leaves the loaded layout counted as unchanged.
 				m_bChanged = false;
-				UpdateDatabaseGroups();
+				if ( m_sDatabase != "" )
+					UpdateDatabaseGroups();
 				return true;
 			}
 			catch ( Exception myException )
@@ -490,30 +491,32 @@ namespace AlreRia
 					return;
 				}
 
-				FolderSecurity frmFolders = new FolderSecurity();
-				frmFolders.m_SecurityGroups = "";
-                frmFolders.m_aDatabaseGroups = m_aDatabaseGroups;
-				if ( m_SelectedNode.Tag != null )
-					frmFolders.m_SecurityGroups = m_SelectedNode.Tag.ToString();
-
-				DialogResult drc = frmFolders.ShowDialog ( this );
-				if ( drc == DialogResult.OK )
+				using ( FolderSecurity frmFolders = new FolderSecurity() )
 				{
-					m_SelectedNode.Tag = frmFolders.m_SecurityGroups;
-					if ( m_SelectedNode.Tag.ToString() != "" )
-					{
-						// The last image in the list marks a folder that has security groups.
-						// Index -1 below drops the marker for a folder with none.
-						m_SelectedNode.ImageIndex         = m_SelectedNode.TreeView.ImageList.Images.Count-1; // last image
-						m_SelectedNode.SelectedImageIndex = m_SelectedNode.ImageIndex;
-					}
-					else
-					{
-						m_SelectedNode.ImageIndex         = -1;
-						m_SelectedNode.SelectedImageIndex = m_SelectedNode.ImageIndex;
-					}
+					frmFolders.m_SecurityGroups = "";
+					frmFolders.m_aDatabaseGroups = m_aDatabaseGroups;
+					if ( m_SelectedNode.Tag != null )
+						frmFolders.m_SecurityGroups = m_SelectedNode.Tag.ToString();
 
-					m_bChanged = true;
+					DialogResult drc = frmFolders.ShowDialog ( this );
+					if ( drc == DialogResult.OK )
+					{
+						m_SelectedNode.Tag = frmFolders.m_SecurityGroups;
+						if ( m_SelectedNode.Tag.ToString() != "" )
+						{
+							// The last image in the list marks a folder that has security groups.
+							// Index -1 below drops the marker for a folder with none.
+							m_SelectedNode.ImageIndex         = m_SelectedNode.TreeView.ImageList.Images.Count-1; // last image
+							m_SelectedNode.SelectedImageIndex = m_SelectedNode.ImageIndex;
+						}
+						else
+						{
+							m_SelectedNode.ImageIndex         = -1;
+							m_SelectedNode.SelectedImageIndex = m_SelectedNode.ImageIndex;
+						}
+
+						m_bChanged = true;
+					}
 				}
 			}
 		}
@@ -713,24 +716,26 @@ namespace AlreRia
 				Cursor = Cursors.WaitCursor;
 				Application.DoEvents();
 
-				AlchemyDatabaseForm cfrm = new AlchemyDatabaseForm();
-				cfrm.m_sDatabase               = m_sDatabase;
-				cfrm.m_sDatabasePassword       = m_sDatabasePassword;
-				cfrm.m_bUseIntegratedSecurity  = m_bUseIntegratedSecurity;
+				using ( AlchemyDatabaseForm cfrm = new AlchemyDatabaseForm() )
+				{
+					cfrm.m_sDatabase               = m_sDatabase;
+					cfrm.m_sDatabasePassword       = m_sDatabasePassword;
+					cfrm.m_bUseIntegratedSecurity  = m_bUseIntegratedSecurity;
 
-				// A single client is created lazily and shared between the database dialog and the
-				// group lookup.
-				if ( Client == null )
-					Client = new AlchemyClient ( auLicense.Search );
-				cfrm.Client = Client;
+					// A single client is created lazily and shared between the database dialog and the
+					// group lookup.
+					if ( Client == null )
+						Client = new AlchemyClient ( auLicense.Search );
+					cfrm.Client = Client;
 
-				if ( cfrm.ShowDialog ( this ) != DialogResult.OK )
-					return;
+					if ( cfrm.ShowDialog ( this ) != DialogResult.OK )
+						return;
 
-				Cursor = Cursors.WaitCursor;
-				m_sDatabase               = cfrm.m_sDatabase;
-				m_sDatabasePassword       = cfrm.m_sDatabasePassword;
-				m_bUseIntegratedSecurity  = cfrm.m_bUseIntegratedSecurity;
+					Cursor = Cursors.WaitCursor;
+					m_sDatabase               = cfrm.m_sDatabase;
+					m_sDatabasePassword       = cfrm.m_sDatabasePassword;
+					m_bUseIntegratedSecurity  = cfrm.m_bUseIntegratedSecurity;
+				}
 
 				UpdateDatabaseGroups();
 		

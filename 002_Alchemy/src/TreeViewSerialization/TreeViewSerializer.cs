@@ -20,35 +20,40 @@ namespace TreeViewSerialization
 			string fileName, string sDatabase, bool bUseIntegratedSecurity,
 			string sDatabasePassword)
 		{
-			XmlTextWriter textWriter = new XmlTextWriter(fileName , Encoding.ASCII);
-			// writing the xml declaration tag
-			textWriter.WriteStartDocument();
-			//writing the main tag that encloses all node tags          
-			textWriter.WriteStartElement("XML");
+			XmlTextWriter textWriter = new XmlTextWriter(fileName , Encoding.UTF8);
+			try
+			{
+				// writing the xml declaration tag
+				textWriter.WriteStartDocument();
+				//writing the main tag that encloses all node tags          
+				textWriter.WriteStartElement("XML");
 
-			//writing text by calling the WriteRaw() method - for better looking       
-			textWriter.WriteRaw("\r\n");
-			textWriter.WriteStartElement("TreeView");
-			SaveNodes(treeView.Nodes, textWriter);
-			textWriter.WriteRaw("\r\n");
-			textWriter.WriteEndElement();
+				//writing text by calling the WriteRaw() method - for better looking       
+				textWriter.WriteRaw("\r\n");
+				textWriter.WriteStartElement("TreeView");
+				SaveNodes(treeView.Nodes, textWriter);
+				textWriter.WriteRaw("\r\n");
+				textWriter.WriteEndElement();
 
-			textWriter.WriteRaw("\r\n");
-			textWriter.WriteStartElement("Database");
-			textWriter.WriteAttributeString("AlchemyDatabase", sDatabase);
-			textWriter.WriteAttributeString("UseIntegratedSecurity", bUseIntegratedSecurity.ToString());
-			textWriter.WriteAttributeString("AlchemyDatabaseAdminPassword", sDatabasePassword);
-			textWriter.WriteEndElement();
+				textWriter.WriteRaw("\r\n");
+				textWriter.WriteStartElement("Database");
+				textWriter.WriteAttributeString("AlchemyDatabase", sDatabase);
+				textWriter.WriteAttributeString("UseIntegratedSecurity", bUseIntegratedSecurity.ToString());
+				textWriter.WriteAttributeString("AlchemyDatabaseAdminPassword", sDatabasePassword);
+				textWriter.WriteEndElement();
  
 
-			textWriter.WriteRaw("\r\n");
+				textWriter.WriteRaw("\r\n");
 
-			//ending the main tag
-			textWriter.WriteEndElement();
- 
-			//close will automatically take care of closing all the currently open tags 
-			//and the document
-			textWriter.Close();
+				//ending the main tag
+				textWriter.WriteEndElement();
+			}
+			finally
+			{
+				//close will automatically take care of closing all the currently open tags 
+				//and the document
+				textWriter.Close();
+			}
 		}
 
 		private static void SaveNodes(TreeNodeCollection nodesCollection,XmlTextWriter textWriter)
