@@ -288,10 +288,10 @@ namespace ElvoLix
 			try
 			{
 				string		sDatabase	= "";
-				bool		bIsAdmin	= true;
+				bool		bUseIntegratedSecurity	= true;
 				string		sPassword	= "";
 				ArrayList	aFolders	= new ArrayList();
-				if(!TreeViewSerializer.GetTreePathsFromXML(sFolderFile, ref aFolders, ref sDatabase, ref bIsAdmin, ref sPassword))
+				if(!TreeViewSerializer.GetTreePathsFromXML(sFolderFile, ref aFolders, ref sDatabase, ref bUseIntegratedSecurity, ref sPassword))
 				{
 					sError = "Error getting Folder information from " + sFolderFile;
 					return false;
@@ -332,9 +332,9 @@ namespace ElvoLix
 
 					Database oDatabase = null;
 					bool bOK = true;
-					// When the folder file is not marked admin, the login uses Administrator with
-					// the password stored in that file.
-					if(!bIsAdmin)
+					// Without integrated security, the login uses Administrator with the password
+					// stored in the folder file.
+					if(!bUseIntegratedSecurity)
 						bOK = Client.SelectDatabase(sDatabase, ref oDatabase, "", "Administrator", sPassword);
 					else
 						bOK = Client.SelectDatabase(sDatabase, ref oDatabase);
@@ -351,12 +351,11 @@ namespace ElvoLix
 						return false;
 					}
 
-					Item oParent = oBase;
 					foreach(TreeViewSerializer.Folder folder in aFolders)
 					{
 						// Every path is resolved from the base folder, not from the previous
 						// entry.
-						Item oFolder = oParent;
+						Item oFolder = oBase;
 						if(!Client.NavigateToFolder(ref oFolder, folder.sPath, false, true))
 						{
 							sError = Client.GetError();
@@ -374,7 +373,7 @@ namespace ElvoLix
 
 					if(bBuild)
 					{
-						if(!bIsAdmin)
+						if(!bUseIntegratedSecurity)
 							bOK = Client.Build(sDatabase, "", "Administrator", sPassword, 0, false);
 						else
 							bOK = Client.Build(sDatabase, "", "", "", 0, false);
