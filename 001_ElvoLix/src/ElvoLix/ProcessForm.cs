@@ -86,11 +86,10 @@ namespace ElvoLix
             {
                 try
                     {
-                        DateTime dtFrom = new DateTime();
                         // This local shadows the field of the same name, so the field only changes
                         // on Save.
                         int nInterval = int.Parse(txtInterval.Text);
-                        dtFrom = dtStartDate.Value;
+                        DateTime dtFrom = dtStartDate.Value;
                         DateTime dtNextRun = dtFrom;
                         // When GetNextRun returns false, the disabled next-run picker is left
                         // unchanged.
@@ -402,15 +401,13 @@ namespace ElvoLix
             {
                 try
                     {
-                        string sConn = sConnString;
-                        if (sConn == "")
+                        if (sConnString == "")
                             {
                                 txtConnectionString.Focus();
                                 MessageBox.Show("No string defined", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 return;
                             }
-                        string sQueryX = sQuery;
-                        if (sQueryX == "")
+                        if (sQuery == "")
                             {
                                 MessageBox.Show("No query defined", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 return;
@@ -418,7 +415,7 @@ namespace ElvoLix
                         // Only text that starts with "select" (any case, leading spaces ignored)
                         // is sent to the database. Any other text, for example "Archive", is taken
                         // as a literal folder name and only produces a warning.
-                        if (sQueryX.Trim().ToLower().StartsWith("select"))
+                        if (sQuery.Trim().ToLower().StartsWith("select"))
                             {
                                 if (bTestParameter)
                                     {
@@ -426,7 +423,7 @@ namespace ElvoLix
                                         // #NEWVALUE# and similar spellings are all accepted. Only
                                         // the folder queries (bTestParameter true) need the
                                         // placeholder. The change query is run as it stands.
-                                        if (sQueryX.ToLower().IndexOf("#newvalue#") == -1)
+                                        if (sQuery.ToLower().IndexOf("#newvalue#") == -1)
                                             {
                                                 MessageBox.Show("No #NewValue# defined in query", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                 return;
@@ -441,27 +438,27 @@ namespace ElvoLix
                                         // The placeholder matches in any letter case, and the rest
                                         // of the query keeps its case. The entered value is
                                         // inserted as typed.
-                                        sQueryX = System.Text.RegularExpressions.Regex.Replace(sQueryX.Trim(), "#newvalue#", m => f.sValue, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                                        sQuery = System.Text.RegularExpressions.Regex.Replace(sQuery.Trim(), "#newvalue#", m => f.sValue, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                                     }
-                                OleDbConnection db = new OleDbConnection(sConn);
-                                string s0 = "";
+                                OleDbConnection db = new OleDbConnection(sConnString);
+                                string sFirstValue = "";
                                 try
                                     {
                                         db.Open();
-                                        OleDbCommand cmd = new OleDbCommand(sQueryX, db);
+                                        OleDbCommand cmd = new OleDbCommand(sQuery, db);
                                         OleDbDataReader dr = cmd.ExecuteReader();
                                         // Only the first column of the first row is shown. An empty
                                         // result still counts as success and shows [].
                                         if (dr.Read())
                                             {
-                                                s0 = dr[0].ToString();
+                                                sFirstValue = dr[0].ToString();
                                             }
                                     }
                                 finally
                                     {
                                         db.Close();
                                     }
-                                MessageBox.Show("Test returned successfully with first value: [" + s0 + "]", "Test", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                MessageBox.Show("Test returned successfully with first value: [" + sFirstValue + "]", "Test", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
                         else
                             {
