@@ -228,10 +228,10 @@ namespace ElvoLix
 					// "ID = ID" leaves out rows whose ID is null; sorting descending puts the
 					// highest ID first, and the new ID is that value plus 1, for example 7 becomes
 					// 8.
-					DataRow[] drZ = dt.Select("ID = ID", "ID DESC");
-					if(drZ.Length > 0 )
+					DataRow[] adrByID = dt.Select("ID = ID", "ID DESC");
+					if(adrByID.Length > 0 )
 					{
-						iID = int.Parse(drZ[0]["ID"].ToString());
+						iID = int.Parse(adrByID[0]["ID"].ToString());
 						iID++;
 					}
 					else
@@ -341,8 +341,7 @@ namespace ElvoLix
         {
             try
             {
-                DateTime dt = new DateTime();
-                dt = dtStartTime;
+                DateTime dt = dtStartTime;
                 try
                 {
                     double dMin = nInterval;
@@ -448,18 +447,17 @@ namespace ElvoLix
         {
             try
             {
-                string sFolder1 = sFolderQuery;
-                if(sFolder1.Trim().ToLower().StartsWith("select") )
+                if(sFolderQuery.Trim().ToLower().StartsWith("select") )
                 {
                     // #newvalue# is replaced in any letter case, and the rest of the query keeps
                     // its case. Single quotes in the value are doubled.
-                    sFolder1 = System.Text.RegularExpressions.Regex.Replace( sFolder1.Trim(), "#newvalue#", m => (sValue ?? "").Replace("'", "''"), System.Text.RegularExpressions.RegexOptions.IgnoreCase );
+                    string sQuery = System.Text.RegularExpressions.Regex.Replace( sFolderQuery.Trim(), "#newvalue#", m => (sValue ?? "").Replace("'", "''"), System.Text.RegularExpressions.RegexOptions.IgnoreCase );
 
                     OleDbConnection thisConnection = new OleDbConnection( sConnectionString );
                     try
                     {
                         thisConnection.Open();
-                        OleDbCommand thisCommand = new OleDbCommand(sFolder1, thisConnection);
+                        OleDbCommand thisCommand = new OleDbCommand(sQuery, thisConnection);
                         OleDbDataReader reader = thisCommand.ExecuteReader();
                         // When the query returns no rows, sFolder keeps the value the caller passed
                         // in.
@@ -473,7 +471,7 @@ namespace ElvoLix
                 }
                 else
                 {
-                    sFolder = sFolder1;
+                    sFolder = sFolderQuery;
                 }
                 return true;
             }
