@@ -262,9 +262,9 @@ namespace ElvoLix
 			this.Cursor = Cursors.WaitCursor;
 
 			System.Web.UI.WebControls.ListItem item = (System.Web.UI.WebControls.ListItem)cmbAlchemyLicense.SelectedItem;
-			sAlchemyLicense = item.Value.ToString();
+			sAlchemyLicense = item.Value;
 			item = (System.Web.UI.WebControls.ListItem)cmbTimerInterval.SelectedItem;
-			sInterval = item.Value.ToString();
+			sInterval = item.Value;
 
             sLicenseFile = txtLicenseFile.Text;
             if (sLicenseFile == "")
@@ -284,8 +284,6 @@ namespace ElvoLix
 
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
-			this.Cursor = Cursors.WaitCursor;
-			this.Cursor = Cursors.Default;
 			this.DialogResult = DialogResult.Cancel;
 			Close();
 		}

@@ -27,9 +27,8 @@ namespace ElvoLix
 					el.WriteEntry(sPreLog + eventMessage, LogEntryType);
 				}
 			}
-			catch (Exception ex)
+			catch
 			{
-				string sMessage = ex.Message;
 			}
 		}
 		#endregion

@@ -260,7 +260,7 @@ namespace ElvoLix
 				int nSelIndex = 0;
 				foreach (ListViewItem lvi in lstSettings.SelectedItems)
 				{
-					asSelected[nSelIndex] = lvi.Text.ToString();
+					asSelected[nSelIndex] = lvi.Text;
 					nSelIndex++;
 				}
 				
@@ -295,11 +295,11 @@ namespace ElvoLix
 					return false;
 				
 				// Reselect items
-				foreach (string sTest in asSelected)
+				foreach (string sSelected in asSelected)
 				{
 					foreach (ListViewItem lvi in lstSettings.Items)
 					{
-						if (sTest == lvi.Text.ToString())
+						if (sSelected == lvi.Text)
 						{
 							lvi.Selected = true;
 							break;

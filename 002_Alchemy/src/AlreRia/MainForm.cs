@@ -580,9 +580,8 @@ namespace AlreRia
 
 				this.m_bChanged = true;
 			}
-			catch( Exception myException )
+			catch
 			{
-				myException.Message.ToString();
 			}
 		}
 
@@ -623,9 +622,8 @@ namespace AlreRia
 			
 				this.m_bChanged = true;
 			}
-			catch ( Exception myException )
+			catch
 			{
-				myException.Message.ToString();
 			}
 		}
 
@@ -650,9 +648,8 @@ namespace AlreRia
 					ClearSecurityNode ( node );
 				}
 			}
-			catch( Exception myException )
+			catch
 			{
-				myException.Message.ToString();
 			}
 		}
 
@@ -677,9 +674,8 @@ namespace AlreRia
 					}
 				}
 			}
-			catch( Exception myException )
+			catch
 			{
-				myException.Message.ToString();
 			}
 		}
 		#endregion

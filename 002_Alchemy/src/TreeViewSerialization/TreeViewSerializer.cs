@@ -320,9 +320,7 @@ namespace TreeViewSerialization
 				{
 					folderNode.sSecurityGroups = currNode.Tag.ToString();
 				}
-				{
-					aPaths.Add(folderNode);            
-				}
+				aPaths.Add(folderNode);            
 
 				if(currNode.Nodes.Count > 0) 
 					GetTreeNodePaths(currNode.Nodes, ref aPaths);
