@@ -4,7 +4,7 @@ using System.Configuration.Install;
 namespace ElvoLix
 {
 	/// <summary>
-	/// TalmenexServerInstaller - Talmenex Folder Creator Service installer (not used in this version)
+	/// TalmenexServerInstaller - Talmenex Folder Creator Service installer, run by /i and /u
 	/// </summary>
     public class TalmenexServerInstaller : Installer
     {

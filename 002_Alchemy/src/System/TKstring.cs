@@ -3,7 +3,7 @@ using System;
 namespace System
 {
 	/// <summary>
-	/// Summary description for String.
+	/// String comparisons that ignore case.
 	/// </summary>
 	public class TKstring
 	{
