@@ -4,7 +4,7 @@ using System.Data;
 namespace ElvoLix
 {
 	/// <summary>
-	/// ChangeList - a list of changes (value, count, number of times)
+	/// ChangeList - the values already handled, a row each (GetValueCount counts a value's rows)
 	/// </summary>
 	internal class ChangeList
 	{

@@ -453,8 +453,9 @@ namespace ElvoLix
 				}
 				catch(System.Data.OleDb.OleDbException e2)
 				{
-					// This one error code is logged as a warning and treated as "no new value", so
-					// the process is retried on the next cycle instead of being disabled.
+					// This one error code, DB_E_ERRORSINCOMMAND (0x80040E14), is logged as a warning
+					// and treated as "no new value", so the process is retried on the next cycle
+					// instead of being disabled.
 					if(e2.ErrorCode == -2147217900)
 					{
 						Log.LogEvent("Warning in TimerThread::GetNewValue: " + e2.Message + " [" + e2.ErrorCode + "]\r\n System is probably just starting. Retry later", System.Diagnostics.EventLogEntryType.Warning);

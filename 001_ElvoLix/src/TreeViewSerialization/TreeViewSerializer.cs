@@ -18,7 +18,7 @@ namespace TreeViewSerialization
 	/// </summary>
 	public class TreeViewSerializer
 	{
-		#region --- Constance -----------------------------------------
+		#region --- Constants -----------------------------------------
 
 		private const string XmlNodeTag     = "node";
 		private const string XmlNodeTextAtt = "text";
